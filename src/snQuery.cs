@@ -793,7 +793,7 @@ namespace LorveRel //snForms
         public string GetFieldValues(string pcFieldNames, DataRow poDataRow)
         {
             string lcValues = "";
-            string[] laFieldNames = UtilStr.StrToArray(pcFieldNames);
+            string[] laFieldNames = (string[])UtilStr.StrToArray(pcFieldNames);
             foreach (string str in laFieldNames)
             {
                 if (Columns.Contains(str))

@@ -305,9 +305,7 @@ namespace LorveRel.Data
         /// <returns></returns>
         public override List<string> GetAllTableNames()
         {
-            List<string> llReturn = new List<string>();
-
-            return llReturn;
+            return GetCatalogNames(" select name from dbo.sysobjects where xtype='U' order by name ", null);
         }
 
         /// <summary>
@@ -317,12 +315,14 @@ namespace LorveRel.Data
         /// <returns></returns>
         public override List<string> GetAllFieldsByTableName(string pcTableName)
         {
-            throw new Exception("The method or operation is not implemented.");
+            return GetCatalogNames(" select name from dbo.syscolumns where id=object_id(@TableName) order by colorder ", pcTableName);
         }
 
         public override List<string> GetPKsByTableName(string pcTableName)
         {
-            throw new Exception("The method or operation is not implemented.");
+            return GetCatalogNames(" select k.COLUMN_NAME from INFORMATION_SCHEMA.TABLE_CONSTRAINTS c"
+                + " inner join INFORMATION_SCHEMA.KEY_COLUMN_USAGE k on k.CONSTRAINT_NAME=c.CONSTRAINT_NAME and k.TABLE_NAME=c.TABLE_NAME"
+                + " where c.CONSTRAINT_TYPE='PRIMARY KEY' and c.TABLE_NAME=@TableName order by k.ORDINAL_POSITION ", pcTableName);
         }
        
         /// <summary>
@@ -333,7 +333,61 @@ namespace LorveRel.Data
         /// <returns></returns>
         public override DataColumn GetDataColumnByColumnName(string pcTableName, string pcColumnName)
         {
-            throw new Exception("The method or operation is not implemented.");
+            // The names are identifiers here, not values, so they are bracketed with any ']'
+            // doubled. The query returns no rows; FillSchema reads only the column's schema.
+            string lcSql = " select [" + pcColumnName.Replace("]", "]]") + "] from [" + pcTableName.Replace("]", "]]") + "] where 1=0 ";
+            FireDBConnAction("GetDataColumnByColumnName", lcSql);
+            DataColumn loReturn = null;
+            if (_Connection != null)
+            {
+                try
+                {
+                    _Adapter.SelectCommand = CreateCommand(lcSql);
+                    DataTable loTable = new DataTable(pcTableName);
+                    _Adapter.FillSchema(loTable, SchemaType.Source);
+                    loReturn = loTable.Columns[pcColumnName];
+                }
+                catch (Exception err)
+                {
+                    this._ErrorMsg = err.Message;
+                    FireDBConnectionError("GetDataColumnByColumnName", lcSql, err.Message);
+                }
+            }
+            return loReturn;
+        }
+
+        /// <summary>
+        /// Runs a catalog query, with pcTableName as the value of @TableName when it is given,
+        /// and returns the first column of every row. A failure gives an empty list.
+        /// </summary>
+        private List<string> GetCatalogNames(string pcSql, string pcTableName)
+        {
+            FireDBConnAction("GetCatalogNames", pcSql);
+            List<string> llReturn = new List<string>();
+            if (_Connection != null)
+            {
+                try
+                {
+                    SqlCommand loCommand = (SqlCommand)CreateCommand(pcSql);
+                    if (pcTableName != null)
+                    {
+                        loCommand.Parameters.Add("@TableName", SqlDbType.NVarChar, 128).Value = pcTableName;
+                    }
+                    _Adapter.SelectCommand = loCommand;
+                    DataTable loTable = new DataTable();
+                    _Adapter.Fill(loTable);
+                    foreach (DataRow loRow in loTable.Rows)
+                    {
+                        llReturn.Add(loRow[0].ToString());
+                    }
+                }
+                catch (Exception err)
+                {
+                    this._ErrorMsg = err.Message;
+                    FireDBConnectionError("GetCatalogNames", pcSql, err.Message);
+                }
+            }
+            return llReturn;
         }
         /// <summary>
         /// 检查指定的存储过程是否已存在
@@ -384,9 +438,101 @@ namespace LorveRel.Data
         /// <returns></returns>
         public override bool CreateTableColumnsTable()
         {
-            string lcSql = "";
+            // The columns that sp_UpdateTableColumns_2005 and _2000 insert and read: Y/N flags,
+            // numbers for Width, Sequence and CharNum, and texts at the lengths of their CASTs.
+            string lcSql = " if not exists (select * from dbo.sysobjects where xtype='U' and name='TableColumns') "
+                + " create table [dbo].[TableColumns] ([TableId] varchar(50) not null, [IsVisable] char(1) null,"
+                + " [Width] int null, [Sequence] int null, [ColumnName] nvarchar(50) null, [RelationColumns] nvarchar(100) null,"
+                + " [ColumnId] nvarchar(30) null, [DataType] nvarchar(20) null, [PrimaryKey] char(1) null,"
+                + " [AutoGen] char(1) null, [AllowNull] char(1) null, [DisplayValue] nvarchar(100) null,"
+                + " [CharNum] int null, [DefValue] nvarchar(4000) null, [ColDesc] nvarchar(100) null) ";
             
             return ExcuteSqlTran(lcSql);
+        }
+
+        /// <summary>
+        /// 更新数据表的结构
+        /// </summary>
+        public override bool UpateTableSchema(DataTable poData, string[] primaryKeys, SchemaActType poActType)
+        {
+            // The statement is built from a schema copy, so the caller's table and rows are left
+            // as they are; the named columns, when given, become its primary key.
+            DataTable loSchema = poData.Clone();
+            if (primaryKeys != null && primaryKeys.Length > 0)
+            {
+                DataColumn[] laKeys = new DataColumn[primaryKeys.Length];
+                for (int i = 0; i < primaryKeys.Length; i++)
+                {
+                    laKeys[i] = loSchema.Columns[primaryKeys[i]];
+                }
+                loSchema.PrimaryKey = laKeys;
+            }
+            // ActType lines up with SchemaActType value for value.
+            return ExcuteSqlTran(SqlTableCreator.GetCreateFromDataTableSQL(poData.TableName, loSchema, (ActType)poActType));
+        }
+
+        /// <summary>
+        /// 更新数据表，数据从Web前端传递过来时，前端的数据库连接已断开，这样构造的数据是空的
+        /// 需要单独构造数据表
+        /// </summary>
+        public override bool UpateData(DataTable poData, string[] primaryKeys, DataRowState poState)
+        {
+            // Every row is written as poState says, whatever its own RowState: Added inserts all
+            // columns, Modified updates the other columns where the key columns match, Deleted
+            // deletes where they match. All rows go in one transaction, values as parameters.
+            FireDBConnAction("UpateData", poData.TableName);
+            bool lReturn = false;
+            if (_Connection != null && BeginTrans())
+            {
+                List<string> llKeys = new List<string>(primaryKeys ?? new string[0]);
+                string lcTable = "[" + poData.TableName.Replace("]", "]]") + "]";
+                try
+                {
+                    foreach (DataRow loRow in poData.Rows)
+                    {
+                        SqlCommand loCommand = (SqlCommand)CreateCommand("");
+                        string lcFields = "", lcValues = "", lcSet = "", lcWhere = "";
+                        foreach (DataColumn loColumn in poData.Columns)
+                        {
+                            string lcField = "[" + loColumn.ColumnName.Replace("]", "]]") + "]";
+                            string lcPar = "@p" + loColumn.Ordinal;
+                            loCommand.Parameters.AddWithValue(lcPar, loRow[loColumn]);
+                            lcFields += (lcFields == "" ? "" : ",") + lcField;
+                            lcValues += (lcValues == "" ? "" : ",") + lcPar;
+                            if (llKeys.Contains(loColumn.ColumnName))
+                            {
+                                lcWhere += (lcWhere == "" ? "" : " and ") + lcField + "=" + lcPar;
+                            }
+                            else
+                            {
+                                lcSet += (lcSet == "" ? "" : ",") + lcField + "=" + lcPar;
+                            }
+                        }
+                        switch (poState)
+                        {
+                            case DataRowState.Added:
+                                loCommand.CommandText = " insert into " + lcTable + " (" + lcFields + ") values (" + lcValues + ") ";
+                                break;
+                            case DataRowState.Modified:
+                                loCommand.CommandText = " update " + lcTable + " set " + lcSet + " where " + lcWhere;
+                                break;
+                            case DataRowState.Deleted:
+                                loCommand.CommandText = " delete from " + lcTable + " where " + lcWhere;
+                                break;
+                        }
+                        loCommand.CommandTimeout = CommandTimeout;
+                        loCommand.ExecuteNonQuery();
+                    }
+                    lReturn = CommitTrans();
+                }
+                catch (Exception err)
+                {
+                    this._ErrorMsg = err.Message;
+                    FireDBConnectionError("UpateData", poData.TableName, err.Message);
+                    RollbackTrans();
+                }
+            }
+            return lReturn;
         }
 
         #endregion

@@ -128,6 +128,20 @@ namespace LorveRel.SmartThreadPool
     }
 
     public delegate void WorkItemsGroupIdleHandler(IWorkItemsGroup workItemsGroup);
+
+    /// <summary>
+    /// The object form of IWorkItemResult&lt;TResult&gt;, taken by PostExecuteWorkItemCallback.
+    /// </summary>
+    public interface IWorkItemResult : IWorkItemResult<object>
+    {
+    }
+
+    /// <summary>
+    /// A group of work items, as handed to WorkItemsGroupIdleHandler.
+    /// </summary>
+    public interface IWorkItemsGroup
+    {
+    }
 }
 
 namespace LorveRel.SmartThreadPool.Internal
@@ -149,4 +163,11 @@ namespace LorveRel.SmartThreadPool.Internal
     }
 
     internal delegate void WorkItemStateCallback(WorkItem workItem);
+
+    /// <summary>
+    /// A queued work item, as handed to WorkItemStateCallback.
+    /// </summary>
+    internal class WorkItem
+    {
+    }
 }
