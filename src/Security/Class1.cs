@@ -284,6 +284,7 @@ namespace LorveRel.Security
 			if (_Reader != null)
 			{
 				((MemoryStream)_Reader.BaseStream).Seek(0, System.IO.SeekOrigin.Begin);
+				_Reader.DiscardBufferedData();
 				lpValue = _Reader.ReadToEnd();
 			}
 
