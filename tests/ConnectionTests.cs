@@ -70,6 +70,7 @@ namespace LorveRel.Tests
                 "namespace TestPlugin { public class PluginConn : LorveRel.Data.DBConnOdbc { } }");
             Assert.Empty(loResults.Errors);
             string lcLibraryFolder = Path.GetDirectoryName(typeof(DBConn).Assembly.Location);
+            File.Delete(Path.Combine(lcLibraryFolder, "TestPlugin.Dll"));
             AppConfig.DefConfig.Settings.SetChildValue("PUBLICCLASSFOLDER", lcPublic);
             FileFuns.AddSeachingFolder(lcLibraryFolder);
             try
