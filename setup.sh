@@ -10,6 +10,7 @@ if [ ${#missing[@]} -gt 0 ]; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq "${missing[@]}" >/dev/null
 fi
-lpstat -r >/dev/null 2>&1 || cupsd
-for _ in $(seq 20); do lpstat -r >/dev/null 2>&1 && break; sleep 0.5; done
+running() { lpstat -r 2>/dev/null | grep -q "scheduler is running"; }
+running || cupsd
+for _ in $(seq 20); do running && break; sleep 0.5; done
 lpstat -p PDF >/dev/null 2>&1 || lpadmin -p PDF -v cups-pdf:/ -E -P /usr/share/ppd/cups-pdf/CUPS-PDF_opt.ppd
