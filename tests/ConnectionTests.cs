@@ -315,6 +315,13 @@ namespace LorveRel.Tests
             DataTable loRead = loCreator.DbConn.OpenDataTable("select Name, Price from Goods order by Id");
             Assert.Equal("O'Neil", loRead.Rows[0]["Name"]);
             Assert.Equal(0m, Utils.ValD(loRead.Rows[1]["Price"]));
+
+            // From a schema table without keys, under the destination name.
+            loSchema.Columns.Remove("IsKey");
+            loSchema.Rows[1]["ColumnSize"] = 40;
+            loCreator.DestinationTableName = "Notes";
+            Assert.True(loCreator.Create(loSchema, 0, ActType.CREATE));
+            Assert.Equal(new[] { "Id", "Note" }, Names(loCreator.DbConn.OpenDataTable("select * from Notes")));
         }
     }
 }
