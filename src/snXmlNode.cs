@@ -89,6 +89,7 @@ namespace LorveRel
             if (!this.Contains(poNode))
             {
                 _Nodes.Add(poNode);
+                rtnResult = true;
             }
 
             return rtnResult;

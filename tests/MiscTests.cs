@@ -38,8 +38,8 @@ namespace LorveRel.Tests
             Assert.Equal(lcXml.Replace("deep", "changed"), loClone.ToXmlString());
 
             snXmlNode loChild = new snXmlNode("D", "");
-            loRoot.AddNewChild(loChild);
-            loRoot.AddNewChild(loChild);
+            Assert.True(loRoot.AddNewChild(loChild));
+            Assert.False(loRoot.AddNewChild(loChild));
             Assert.Equal(4, loRoot.Nodes.Count);
             Assert.True(loRoot.DeleteChild(loChild));
             Assert.False(loRoot.DeleteChild(loChild));

@@ -87,6 +87,10 @@ namespace LorveRel.Tests
             Assert.Equal("", FileFuns.ReadFileAsString("a.txt"));
 
             Assert.Equal(Convert.ToBase64String(File.ReadAllBytes(lcFile)), FileFuns.GetStream(lcFile));
+            using (new FileStream(lcFile, FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Assert.True(FileFuns.IsFileInUse(lcFile));
+            }
             Assert.False(FileFuns.IsFileInUse(lcFile));
             Assert.Equal(Path.GetDirectoryName(typeof(SecurityTests).Assembly.Location), FileFuns.GetAssemblyFolder());
 

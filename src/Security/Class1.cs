@@ -119,6 +119,9 @@ namespace LorveRel.Security
 
 				inUse = false;
 			}
+			catch (Exception)
+			{
+			}
 			finally
 			{
 				if (fs != null)
