@@ -484,41 +484,45 @@ namespace LorveRel.Data
             bool lReturn = false;
             if (_Connection != null && BeginTrans())
             {
+                // The statement depends on the columns alone; each row only binds its values.
                 List<string> llKeys = new List<string>(primaryKeys ?? new string[0]);
                 string lcTable = "[" + poData.TableName.Replace("]", "]]") + "]";
+                string lcFields = "", lcValues = "", lcSet = "", lcWhere = "", lcSql = "";
+                foreach (DataColumn loColumn in poData.Columns)
+                {
+                    string lcField = "[" + loColumn.ColumnName.Replace("]", "]]") + "]";
+                    string lcPar = "@p" + loColumn.Ordinal;
+                    lcFields += (lcFields == "" ? "" : ",") + lcField;
+                    lcValues += (lcValues == "" ? "" : ",") + lcPar;
+                    if (llKeys.Contains(loColumn.ColumnName))
+                    {
+                        lcWhere += (lcWhere == "" ? "" : " and ") + lcField + "=" + lcPar;
+                    }
+                    else
+                    {
+                        lcSet += (lcSet == "" ? "" : ",") + lcField + "=" + lcPar;
+                    }
+                }
+                switch (poState)
+                {
+                    case DataRowState.Added:
+                        lcSql = " insert into " + lcTable + " (" + lcFields + ") values (" + lcValues + ") ";
+                        break;
+                    case DataRowState.Modified:
+                        lcSql = " update " + lcTable + " set " + lcSet + " where " + lcWhere;
+                        break;
+                    case DataRowState.Deleted:
+                        lcSql = " delete from " + lcTable + " where " + lcWhere;
+                        break;
+                }
                 try
                 {
                     foreach (DataRow loRow in poData.Rows)
                     {
-                        SqlCommand loCommand = (SqlCommand)CreateCommand("");
-                        string lcFields = "", lcValues = "", lcSet = "", lcWhere = "";
+                        SqlCommand loCommand = (SqlCommand)CreateCommand(lcSql);
                         foreach (DataColumn loColumn in poData.Columns)
                         {
-                            string lcField = "[" + loColumn.ColumnName.Replace("]", "]]") + "]";
-                            string lcPar = "@p" + loColumn.Ordinal;
-                            loCommand.Parameters.AddWithValue(lcPar, loRow[loColumn]);
-                            lcFields += (lcFields == "" ? "" : ",") + lcField;
-                            lcValues += (lcValues == "" ? "" : ",") + lcPar;
-                            if (llKeys.Contains(loColumn.ColumnName))
-                            {
-                                lcWhere += (lcWhere == "" ? "" : " and ") + lcField + "=" + lcPar;
-                            }
-                            else
-                            {
-                                lcSet += (lcSet == "" ? "" : ",") + lcField + "=" + lcPar;
-                            }
-                        }
-                        switch (poState)
-                        {
-                            case DataRowState.Added:
-                                loCommand.CommandText = " insert into " + lcTable + " (" + lcFields + ") values (" + lcValues + ") ";
-                                break;
-                            case DataRowState.Modified:
-                                loCommand.CommandText = " update " + lcTable + " set " + lcSet + " where " + lcWhere;
-                                break;
-                            case DataRowState.Deleted:
-                                loCommand.CommandText = " delete from " + lcTable + " where " + lcWhere;
-                                break;
+                            loCommand.Parameters.AddWithValue("@p" + loColumn.Ordinal, loRow[loColumn]);
                         }
                         loCommand.CommandTimeout = CommandTimeout;
                         loCommand.ExecuteNonQuery();
