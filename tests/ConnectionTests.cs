@@ -31,6 +31,11 @@ namespace LorveRel.Tests
 
             File.Delete(TestEnv.PathOf("RSDB.cfg"));
             Assert.Equal("", AppEnv.DBConnectConfig.DBType);
+
+            // With no connection file anywhere, the first save creates one that is read back.
+            FileFuns.SaveConnectionString(new DBConfig("<DBConifg><DBType>SQL</DBType></DBConifg>").ToString());
+            Assert.Equal("SQL", Security.AppEnv.ReadConnectionConfig().DBType);
+            File.Delete("RSDB.cfg");
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using LorveRel.Security;
 using Xunit;
@@ -22,6 +23,8 @@ namespace LorveRel.Tests
             string lc3Des = SysSecurity.Encrypt3DES("secret text", "any key", Encoding.ASCII);
             Assert.Equal("secret text", SysSecurity.Decrypt3DES(lc3Des, "any key"));
             Assert.Throws<Exception>(() => SysSecurity.Decrypt3DES(lc3Des, "wrong key"));
+            string lcUtf8 = SysSecurity.Encrypt3DES("h\u00e9llo \u4e2d", "cl\u00e9", Encoding.UTF8);
+            Assert.Equal("h\u00e9llo \u4e2d", SysSecurity.Decrypt3DES(lcUtf8, "cl\u00e9"));
 
             Assert.Equal("Hello", SysSecurity.Base64Decode("SGVsbG8="));
             Assert.Throws<ArgumentException>(() => SysSecurity.Base64Decode("abc"));
@@ -30,10 +33,15 @@ namespace LorveRel.Tests
 
             MD5Encrypt loMd5 = new MD5Encrypt();
             string lcHash = loMd5.GetMD5FromString("abc");
-            Assert.Equal(16, lcHash.Length);
+            // One character per hash byte, none of them lost.
+            Encoding loLatin1 = Encoding.GetEncoding(28591);
+            Assert.Equal(loLatin1.GetString(MD5.Create().ComputeHash(Encoding.Unicode.GetBytes("abc"))), lcHash);
             Assert.NotEqual(lcHash, loMd5.GetMD5FromString("abd"));
-            File.WriteAllText(TestEnv.PathOf("md5.txt"), "abc", Encoding.Unicode);
+            File.WriteAllBytes(TestEnv.PathOf("md5.txt"), Encoding.Unicode.GetBytes("abc"));
             Assert.Equal(lcHash, loMd5.GetMD5FromFile(TestEnv.PathOf("md5.txt")));
+            byte[] laBinary = { 0xFF, 0xD8, 0x00, 0xD8, 0x80 };
+            File.WriteAllBytes(TestEnv.PathOf("md5.bin"), laBinary);
+            Assert.Equal(loLatin1.GetString(MD5.Create().ComputeHash(laBinary)), loMd5.GetMD5FromFile(TestEnv.PathOf("md5.bin")));
             Assert.Throws<FileNotFoundException>(() => loMd5.GetMD5FromFile(TestEnv.PathOf("none.txt")));
         }
 

@@ -450,7 +450,8 @@ namespace LorveRel.Security
 			if (pcConnStr != null && pcConnStr.Trim().Length > 0)
 			{
 				string pcFileName = GetFullPathFileName("RSDB.cfg");
-				SaveToFile(pcConnStr, pcFileName);
+				// With no connection file yet, it is created where ReadConnectionConfig looks first.
+				SaveToFile(pcConnStr, pcFileName == "" ? "RSDB.cfg" : pcFileName);
 			}
 		}
 
@@ -789,14 +790,14 @@ namespace LorveRel.Security
 			//将密钥字符串拷贝到密码类
 			TripleDESCryptoServiceProvider tcsp = new TripleDESCryptoServiceProvider();
 			MD5CryptoServiceProvider mcsp = new MD5CryptoServiceProvider();
-			tcsp.Key = mcsp.ComputeHash(System.Text.Encoding.ASCII.GetBytes(strKey)); 
+			tcsp.Key = mcsp.ComputeHash(System.Text.Encoding.UTF8.GetBytes(strKey)); 
 			tcsp.Mode = CipherMode.ECB;//设置为电子代码书模式
 			ICryptoTransform di = tcsp.CreateDecryptor();//获取解密对象
 			string retStr = "";
 			try
 			{
 				byte[] input = Convert.FromBase64String(strString);
-				retStr = System.Text.Encoding.ASCII.GetString(
+				retStr = System.Text.Encoding.UTF8.GetString(
 					di.TransformFinalBlock(input, 0, input.Length)
 					);
 			}
@@ -837,9 +838,9 @@ namespace LorveRel.Security
 				else
 					Ebs[2] = 0;
 				DyList.Add(Ebs[0]);
-				if(Ebs[1]!=0)
+				if(Dbs[2]!=64)
 					DyList.Add(Ebs[1]);
-				if(Ebs[2]!=0)
+				if(Dbs[3]!=64)
 					DyList.Add(Ebs[2]);
 			}
 			byte[] Dby=(byte[])DyList.ToArray(Type.GetType("System.Byte"));
@@ -878,7 +879,7 @@ namespace LorveRel.Security
 			byte[] srcBytes = System.Text.Encoding.Unicode.GetBytes(str);
 			byte[] dstBytes = md5.ComputeHash(srcBytes,0,srcBytes.Length);
             
-			return System.Text.Encoding.ASCII.GetString(dstBytes);
+			return System.Text.Encoding.GetEncoding(28591).GetString(dstBytes);
 		}
 
 		/// <summary>
@@ -892,13 +893,11 @@ namespace LorveRel.Security
 			if(System.IO.File.Exists(filePath))
 			{
 				System.IO.FileStream fsObj = new System.IO.FileStream(filePath,System.IO.FileMode.Open,System.IO.FileAccess.Read);
-				string tempStr = new System.IO.StreamReader(fsObj,System.Text.Encoding.Unicode).ReadToEnd();
-				//转换成Unicode码的byte字符.
-				byte[] srcBytes = System.Text.Encoding.Unicode.GetBytes(tempStr);
-				byte[] dstBytes =md5.ComputeHash(srcBytes,0,srcBytes.Length);
+				//按文件的原始字节计算.
+				byte[] dstBytes =md5.ComputeHash(fsObj);
 				fsObj.Close();
        
-				return System.Text.Encoding.ASCII.GetString(dstBytes);
+				return System.Text.Encoding.GetEncoding(28591).GetString(dstBytes);
                 
 			}
 			else
