@@ -20,8 +20,8 @@ namespace LorveRel
                 _ConfigFile = pcConfigFilePath;
             }
             /// <summary>
-            /// Leaves _Settings null when the file text is empty, so Settings retries the load on
-            /// each access until a non-empty file is read.
+            /// Leaves _Settings as it is when the file text is empty; Settings then starts from an
+            /// empty node, which SetString can fill and save.
             /// </summary>
             private void LoadSetting()
             {
@@ -133,7 +133,7 @@ namespace LorveRel
                     {
                         this.LoadSetting();
                     }
-                    return this._Settings;
+                    return this._Settings ?? (this._Settings = new snXmlNode("Config", ""));
                 }
             }
 

@@ -47,8 +47,8 @@ namespace LorveRel
 
             QueryPerformanceCounter(ref time);
 
-            // Seconds since the previous call; for example, 3,000,000 ticks at 10,000,000 ticks
-            // per second gives 0.3 seconds.
+            // Seconds since the previous call or Reset; for example, 3,000,000 ticks at 10,000,000
+            // ticks per second gives 0.3 seconds.
             double elapsed = (time - elapsedTime) / (double)ticksPerSecond;
 
             // Stored so the next call measures only the time after this one.
@@ -74,7 +74,7 @@ namespace LorveRel
             QueryPerformanceCounter(ref time);
 
             baseTime = time;
-            elapsedTime = 0L;
+            elapsedTime = time;
         }
 
         public long Ticks()

@@ -50,7 +50,7 @@ namespace LorveRel
 		protected virtual void SetCache(object key, object value)
 		{//使用lock由于在不同线程存储对象，必须确保每次只有一个线程地去存储对象，使用此lock方法
 
-			lock (_LockObj)
+			lock (_Cache.SyncRoot)
 			{
 				// An existing key keeps its first value, so saving never overwrites.
 				if (!_Cache.ContainsKey(key))

@@ -121,9 +121,9 @@ namespace LorveRel
 
         public static DataTable GetRehearsalStageDt(string pcPath)
         {
-            // When GetRehearsalStages returns null, OrderBy throws instead of producing an empty
-            // table. The order compares strings, so "10" sorts before "2".
-            var aggregateStages = GetRehearsalStages(pcPath).OrderBy(i => i.IndexNo).ToList();
+            // A null from GetRehearsalStages (no stages, or a failed load) gives an empty table.
+            // The order compares strings, so "10" sorts before "2".
+            var aggregateStages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
             DataTable dt = new DataTable();
             dt.Columns.Add("IndexNo");
             dt.Columns.Add("Title");
@@ -140,7 +140,7 @@ namespace LorveRel
 
         public static List<RehearsalNode> GetRehearsalStageNodeObjs(string pcPath)
         {
-            var aggregateStages = GetRehearsalStages(pcPath).OrderBy(i => i.IndexNo).ToList();
+            var aggregateStages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
             List<RehearsalNode> nodes = new List<RehearsalNode>();
             foreach (var stage in aggregateStages)
             {
@@ -153,7 +153,7 @@ namespace LorveRel
 
         public static DataTable GetRehearsalStageNodeDt(string pcPath)
         {
-            var aggregateStages = GetRehearsalStages(pcPath).OrderBy(i => i.IndexNo).ToList();
+            var aggregateStages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
             List<RehearsalNode> nodes = new List<RehearsalNode>();
             foreach (var stage in aggregateStages)
             {
@@ -339,8 +339,9 @@ namespace LorveRel
                 subLine.SetAttribute("SecondTitle", poNode.SecondTitle);
                 subLine.SetAttribute("Url", poNode.Url);
                 subLine.SetAttribute("FileType", poNode.FileType);
-                // When the stage is not found, the new node is dropped and true is still returned.
-                stageNode?.AppendChild(subLine);
+                // When the stage is not found, nothing is saved and false is returned.
+                if (stageNode == null) return false;
+                stageNode.AppendChild(subLine);
                 xDoc.Save(pcPath);
                 return true;
             }

@@ -112,11 +112,13 @@ namespace LorveRel
                 {
                     _DBConn = AppEnv.CreateDBConn(AppEnv.DBConnectConfig);
                 }
-                // The error and action handlers are attached each time the connection is found not
-                // open, just before Open.
+                // The error and action handlers are attached when the connection is found not open,
+                // just before Open; any earlier attachment is removed first, so they never pile up.
                 if (_DBConn != null && (!_DBConn.IsOpened))
                 {
+                    _DBConn.OnDBConnectionError -= new evDBConnectionError(_DBConn_OnDBConnectionError);
                     _DBConn.OnDBConnectionError += new evDBConnectionError(_DBConn_OnDBConnectionError);
+                    _DBConn.OnDBConnAction -= new evDBConnAction(_DBConn_OnDBConnAction);
                     _DBConn.OnDBConnAction += new evDBConnAction(_DBConn_OnDBConnAction);
                     _DBConn.Open();
                 }
@@ -259,13 +261,9 @@ namespace LorveRel
         {
             get
             {
-                // Built on first access. Session can still be constructed directly, so this is
-                // only the shared instance.
-                if (_Session == null)
-                {
-                    _Session = new Session();
-                }
-                return _Session;
+                // Built on first access, once even when threads race. Session can still be
+                // constructed directly, so this is only the shared instance.
+                return System.Threading.LazyInitializer.EnsureInitialized(ref _Session);
             }
         }
         #endregion

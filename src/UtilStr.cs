@@ -229,7 +229,9 @@ namespace LorveRel
 
         public static string rectToStr(System.Drawing.RectangleF rect)
         {
-            return rect.X.ToString() + "," + rect.Y.ToString() + "," + rect.Width.ToString() + "," + rect.Height.ToString();
+            // Invariant digits, so a decimal comma never splits a value into two items.
+            System.IFormatProvider loInvariant = System.Globalization.CultureInfo.InvariantCulture;
+            return rect.X.ToString(loInvariant) + "," + rect.Y.ToString(loInvariant) + "," + rect.Width.ToString(loInvariant) + "," + rect.Height.ToString(loInvariant);
         }
         public static System.Drawing.RectangleF rectFromStr(string str)
         {
@@ -363,7 +365,7 @@ namespace LorveRel
         {
             // Uses ':' between key and value and ',' between pairs. fontFromStr parses this form,
             // and style keys appear only when set.
-            string str = "Name:" + font.Name + ",Size:" + font.Size.ToString();
+            string str = "Name:" + font.Name + ",Size:" + font.Size.ToString(System.Globalization.CultureInfo.InvariantCulture);
             if (font.Underline)
             {
                 str = str + ",Underline:Y";
@@ -638,7 +640,7 @@ namespace LorveRel
         /// </summary>
         private sealed class CryptoRandom : Random
         {
-            private readonly System.Security.Cryptography.RNGCryptoServiceProvider rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
+            private static readonly System.Security.Cryptography.RNGCryptoServiceProvider rng = new System.Security.Cryptography.RNGCryptoServiceProvider();
 
             public override int Next(int minValue, int maxValue)
             {

@@ -135,7 +135,7 @@ namespace LorveRel
 		/// <returns></returns>
 		public static string Encode(string as_Key)
 		{
-			as_Key=HttpUtility.UrlEncode(as_Key,System.Text.Encoding.Default);
+			as_Key=HttpUtility.UrlEncode(as_Key,System.Text.Encoding.Default).Replace("*","%2A");
 			as_Key=as_Key.Replace("%","*");
 			return as_Key;
 		}
@@ -221,6 +221,7 @@ namespace LorveRel
                     {
                         MemoryStream ms = new MemoryStream(blob, true);
                         ms.Write(blob, 0, blob.Length);
+                        ms.Seek(0L, SeekOrigin.Begin);
                         rtnResult = Image.FromStream(ms);
                         ms.Close();
                     }
@@ -291,7 +292,10 @@ namespace LorveRel
 			{
 				str2 = "-0";
 			}
-			return Convert.ToDecimal(str2);
+			// Read with '.' as the decimal point whatever the culture; a lone sign or point is 0.
+			decimal ldValue;
+			decimal.TryParse(str2, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out ldValue);
+			return ldValue;
 		}
 		/// <summary>
 		/// 数值型转换

@@ -53,7 +53,8 @@ namespace LorveRel.Tests
             ChaTime loTimer = new ChaTime();
             Assert.True(loTimer.TicksPerSecond() > 0);
             long liTicks = loTimer.Ticks();
-            loTimer.GetElapsedTime();
+            // The first interval runs from construction, not from the counter's start.
+            Assert.InRange(loTimer.GetElapsedTime(), 0, 0.045);
             Thread.Sleep(50);
             double lnTime = loTimer.GetTime();
             Assert.InRange(lnTime, 0.045, 5);
@@ -71,6 +72,9 @@ namespace LorveRel.Tests
             string lcFile = TestEnv.PathOf("rehearsal.xml");
             File.WriteAllText(lcFile, "<RehearsalData></RehearsalData>");
             Assert.Null(RehearsalAppEnvs.GetRehearsalStageNodes(lcFile));
+            Assert.Equal(0, RehearsalAppEnvs.GetRehearsalStageDt(lcFile).Rows.Count);
+            Assert.Empty(RehearsalAppEnvs.GetRehearsalStageNodeObjs(lcFile));
+            Assert.Equal(0, RehearsalAppEnvs.GetRehearsalStageNodeDt(lcFile).Rows.Count);
             Assert.True(RehearsalAppEnvs.AddRehearsalStage(new RehearsalStage { IndexNo = "2", Title = "Second" }, lcFile));
             Assert.True(RehearsalAppEnvs.AddRehearsalStage(new RehearsalStage { IndexNo = "1", Title = "First" }, lcFile));
             RehearsalNode loNode = new RehearsalNode { StageIndexNo = "1", IndexNo = "1.1", Title = "Intro", SecondTitle = "Hello", Url = "a.mp4", FileType = "video" };
@@ -144,6 +148,19 @@ namespace LorveRel.Tests
             Assert.True(loDone.Wait(5000));
             Assert.Equal("hello", lcReceived);
             Assert.Equal("SEND: 5, hello", lcSent);
+
+            // Datagrams in quick succession each arrive whole.
+            List<string> llSent = new List<string>(), llReceived = new List<string>();
+            loServer.SocketEvent += lcMsg => { lock (llReceived) { llReceived.Add(lcMsg); } };
+            for (int i = 0; i < 500; i++)
+            {
+                llSent.Add(new string((char)('a' + i % 26), 1 + i % 40));
+                loClient.Send(llSent[i]);
+            }
+            Assert.True(SpinWait.SpinUntil(() => { lock (llReceived) { return llReceived.Count == 500; } }, 5000));
+            llReceived.Sort();
+            llSent.Sort();
+            Assert.Equal(llSent, llReceived);
         }
 
         [Fact]

@@ -48,6 +48,15 @@ namespace LorveRel.Tests
             File.WriteAllText(lcFile, "<Config><Name>mno</Name></Config>");
             loConfig.ResetSetting("");
             Assert.Equal("mno", loConfig.ReadString("Name"));
+
+            // No file yet: settings read as absent, and the first SetString writes the file.
+            string lcNew = TestEnv.PathOf("new.rsc");
+            File.Delete(lcNew);
+            AppConfig loNew = new AppConfig(lcNew);
+            Assert.Equal("", loNew.ReadString("Name"));
+            Assert.Equal("dflt", loNew.ReadString("Name", "dflt"));
+            loNew.SetString("Name", "pqr");
+            Assert.Equal("pqr", new AppConfig(lcNew).ReadString("Name"));
         }
     }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
+using System.Globalization;
 using System.Text;
 using LorveRel.Data.Core;
 using LorveRel.Security;
@@ -86,6 +87,20 @@ namespace LorveRel.Tests
             Assert.Equal(10.5f, loBack.Size);
             Assert.Equal(FontStyle.Bold | FontStyle.Underline, loBack.Style);
             Assert.Equal(8f, UtilStr.fontFromStr("Italic:Y").Size);
+
+            // Under a culture with a decimal comma the text stays the same and reads back.
+            CultureInfo loCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("1.5,2,30,40", UtilStr.rectToStr(loRect));
+                Assert.Equal(loRect, UtilStr.rectFromStr(UtilStr.rectToStr(loRect)));
+                Assert.Equal(10.5f, UtilStr.fontFromStr(UtilStr.fontToStr(loFont)).Size);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = loCulture;
+            }
         }
 
         [Fact]

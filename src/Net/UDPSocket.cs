@@ -26,7 +26,7 @@ namespace LorveRel.Net
         public void Server(string address, int port)
         {
             // Must be set before Bind to take effect.
-            _socket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.ReuseAddress, true);
+            _socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _socket.Bind(new IPEndPoint(IPAddress.Parse(address), port));
             Receive();
         }
@@ -61,11 +61,13 @@ namespace LorveRel.Net
                 {
                     State so = (State)ar.AsyncState;
                     int bytes = _socket.EndReceiveFrom(ar, ref epFrom);
+                    // Decoded before the buffer is handed to the next receive, which may fill it.
+                    string lcText = Encoding.ASCII.GetString(so.buffer, 0, bytes);
                     // Re-arms with the same stored callback so receiving keeps going after each
                     // datagram.
                     _socket.BeginReceiveFrom(so.buffer, 0, bufSize, SocketFlags.None, ref epFrom, recv, so);
                     if (SocketEvent !=null)
-                        SocketEvent( Encoding.ASCII.GetString(so.buffer, 0, bytes));
+                        SocketEvent(lcText);
                 }, state);
             }
             catch (Exception ex)
