@@ -111,14 +111,14 @@ namespace LorveRel
                 {
                     _Transaction = _Connection.BeginTransaction();
                     _IsTrans = true;
+                    _ErrorMsg = "";
+                    result = true;
                 }
                 catch (Exception ex)
                 {
                     _ErrorMsg = ex.Message;
                     FireDBConnectionError("BeginTrans", "Start transaction: ", ex.Message);
                 }
-                _ErrorMsg = "";
-                result = true;
             }
             return result;
         }
@@ -131,25 +131,27 @@ namespace LorveRel
         public virtual bool CommitTrans()
         {
             // The transaction is disposed and cleared even when Commit throws, so a later
-            // BeginTrans can start a new one.
+            // BeginTrans can start a new one; the failure is kept in ErrorMsg and returns false.
+            bool result = true;
             if (_Transaction != null)
             {
                 try
                 {
                     FireDBConnAction("CommitTrans", "");
                     _Transaction.Commit();
-                    _IsTrans = false;
+                    _ErrorMsg = "";
                 }
                 catch (Exception ex)
                 {
                     _ErrorMsg = ex.Message;
                     FireDBConnectionError("CommitTrans", "Commit transaction: ", ex.Message);
+                    result = false;
                 }
-                _ErrorMsg = "";
+                _IsTrans = false;
                 _Transaction.Dispose();
                 _Transaction = null;
             }
-            return true;
+            return result;
         }
 
         /// <summary>
@@ -222,11 +224,12 @@ namespace LorveRel
             {
                 try
                 {
-                    DbCommand loCommand = CreateCommand(pcCommand);
-                    // The timeout is in seconds, as DbCommand defines it, and defaults to 30.
-                    loCommand.CommandTimeout = _CommandTimeout;
-                    loCommand.ExecuteNonQuery();
-                    loCommand.Dispose();
+                    using (DbCommand loCommand = CreateCommand(pcCommand))
+                    {
+                        // The timeout is in seconds, as DbCommand defines it, and defaults to 30.
+                        loCommand.CommandTimeout = _CommandTimeout;
+                        loCommand.ExecuteNonQuery();
+                    }
                     result = true;
                 }
                 catch (Exception ex)
@@ -318,14 +321,15 @@ namespace LorveRel
                     {
                         _Adapter.Fill(ds, pcTableName);
                     }
-
-                    loComm.Dispose();
-                    loComm = null;
                 }
                 catch (Exception ex)
                 {
                     _ErrorMsg = ex.Message;
                     FireDBConnectionError("OpenDataSet", pcSqlCommand, ex.Message);
+                }
+                finally
+                {
+                    loComm.Dispose();
                 }
             }
             return ds;
@@ -358,13 +362,15 @@ namespace LorveRel
                 try
                 {
                     _Adapter.Fill(dt);
-                    loComm.Dispose();
-                    loComm = null;
                 }
                 catch (Exception ex)
                 {
                     _ErrorMsg = ex.Message;
                     FireDBConnectionError("OpenDataTable", pcSqlCommand, ex.Message);
+                }
+                finally
+                {
+                    loComm.Dispose();
                 }
             }
             return dt;
@@ -403,9 +409,6 @@ namespace LorveRel
                 try
                 {
                     _Adapter.Fill(poDataSet, pcTableName);
-               
-                    loComm.Dispose();
-                    loComm = null;
 
                     dt = poDataSet.Tables[pcTableName];
                 }
@@ -413,6 +416,10 @@ namespace LorveRel
                 {
                     _ErrorMsg = ex.Message;
                     FireDBConnectionError("OpenDataTable", pcSqlCommand, ex.Message);
+                }
+                finally
+                {
+                    loComm.Dispose();
                 }
             }
             return dt;

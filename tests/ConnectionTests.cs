@@ -246,6 +246,21 @@ namespace LorveRel.Tests
             DBConn loNoConfig = new DBConnOdbc();
             Assert.False(loNoConfig.Open());
             Assert.StartsWith("OpenConnection", loNoConfig.ErrorMsg);
+
+            // A connection that failed to open starts no transaction and runs nothing.
+            DBConn loClosed = new DBConnOdbc();
+            Assert.False(loClosed.Open("Driver=SQLite3;Database=" + TestEnv.PathOf("none/x.db")));
+            Assert.False(loClosed.BeginTrans());
+            Assert.NotEqual("", loClosed.ErrorMsg);
+            Assert.False(loClosed.ExcuteSqlTran("select 1"));
+
+            // A commit that fails (a deferred foreign key) is reported, and nothing is kept.
+            Assert.True(loConn.ExecuteSql("PRAGMA foreign_keys = ON"));
+            Assert.True(loConn.ExecuteSql("create table Part (Id integer, ItemId integer references Item(Id) deferrable initially deferred)"));
+            Assert.False(loConn.ExcuteSqlTran("insert into Part values (1, 99)"));
+            Assert.NotEqual("", loConn.ErrorMsg);
+            Assert.False(loConn.IsTrans);
+            Assert.Empty(loConn.OpenDataTable("select * from Part").Rows);
         }
 
         [Fact]
@@ -264,6 +279,21 @@ namespace LorveRel.Tests
             Assert.Equal(new object[] { "Q2", "2", "4" }, loByIndex.Rows[1].ItemArray);
             Assert.Equal(Names(loByIndex), Names(DBConn.Col2Row(loSource, "name")));
             Assert.Empty(DBConn.Col2Row(loSource, "none").Columns);
+        }
+
+        /// <summary>
+        /// Keeps the statements that SqlTableCreator hands to the connection; SQLite runs one
+        /// statement at a time, the delete-then-insert batches are T-SQL.
+        /// </summary>
+        private class RecordingConn : DBConnOdbc
+        {
+            internal readonly List<string> Statements = new List<string>();
+
+            public override bool ExcuteSqlTran(string pcCommand)
+            {
+                Statements.Add(pcCommand);
+                return true;
+            }
         }
 
         private static string[] Names(DataTable poTable)
@@ -303,7 +333,12 @@ namespace LorveRel.Tests
             Assert.Equal(new[] { "Id" }, SqlTableCreator.GetPrimaryKeys(loSchema));
             Assert.Equal("CREATE TABLE [T] (\nId INT,\nNote NVARCHAR(MAX)\nCONSTRAINT PK_T PRIMARY KEY CLUSTERED (Id)\n)",
                 SqlTableCreator.GetCreateSQL("T", loSchema, null, ActType.CREATE));
-            Assert.Contains("CLUSTERED (Note)", SqlTableCreator.GetCreateSQL("T", loSchema, new[] { 1 }, ActType.ALTER));
+            Assert.Equal("ALTER TABLE [T] ADD \nId INT,\nNote NVARCHAR(MAX)\nCONSTRAINT PK_T PRIMARY KEY CLUSTERED (Note)\n",
+                SqlTableCreator.GetCreateSQL("T", loSchema, new[] { 1 }, ActType.ALTER));
+            Assert.Equal("ALTER TABLE [Goods] ADD \n[Id] INT,\n[Name] NVARCHAR(20),\n[Price] DECIMAL(10,2)\n",
+                SqlTableCreator.GetCreateFromDataTableSQL("Goods", loGoods, ActType.ALTER));
+            Assert.Equal("NVARCHAR(4000)", SqlTableCreator.SQLGetType(typeof(string), 4000, -1, -1));
+            Assert.Equal("NVARCHAR(MAX)", SqlTableCreator.SQLGetType(typeof(string), 4001, -1, -1));
             Assert.Equal("DECIMAL", SqlTableCreator.SQLGetType(typeof(decimal), 0, -1, -1));
             Assert.Throws<Exception>(() => SqlTableCreator.SQLGetType(typeof(TimeSpan), 0, 0, 0));
             Assert.True(SqlTableCreator.isNum(typeof(short)));
@@ -319,7 +354,21 @@ namespace LorveRel.Tests
             Assert.Equal(new[] { "1/2", "2/2" }, llProgress);
             DataTable loRead = loCreator.DbConn.OpenDataTable("select Name, Price from Goods order by Id");
             Assert.Equal("O'Neil", loRead.Rows[0]["Name"]);
-            Assert.Equal(0m, Utils.ValD(loRead.Rows[1]["Price"]));
+            Assert.Equal(DBNull.Value, loRead.Rows[1]["Price"]);
+
+            // Emptying the table first: once, before the first batch, so every batch's rows stay.
+            RecordingConn loRecorder = new RecordingConn();
+            Assert.True(new SqlTableCreator(loRecorder).InsertData(loGoods, true, "", 1));
+            Assert.StartsWith(" DELETE FROM  Goods", loRecorder.Statements[0]);
+            Assert.DoesNotContain("DELETE", loRecorder.Statements[1]);
+
+            // A failed batch (Id 1 is taken) is reported even when a later batch succeeds.
+            DataTable loItems = new DataTable("Item");
+            loItems.Columns.Add("Id", typeof(int));
+            loItems.Rows.Add(1);
+            loItems.Rows.Add(7);
+            Assert.False(loCreator.InsertData(loItems, false, "", 1));
+            Assert.Equal(4, loCreator.DbConn.OpenDataTable("select * from Item").Rows.Count);
 
             // From a schema table without keys, under the destination name.
             loSchema.Columns.Remove("IsKey");

@@ -155,7 +155,7 @@ namespace LorveRel.Data
         public override bool ExecuteStoredProc(string pcSPName, IdCollection poParams, DataSet poOutDataSet)
         {
             FireDBConnAction("ExecuteStoredProc", pcSPName);
-            DbCommand _cmd;
+            DbCommand _cmd = null;
             bool lReturn = false;
             if (_Connection != null)
             {
@@ -226,6 +226,10 @@ namespace LorveRel.Data
 
                     FireDBConnectionError("ExecuteStoredProc", pcSPName, err.Message);
                 }
+                finally
+                {
+                    if (_cmd != null) _cmd.Dispose();
+                }
             }
             return lReturn;
         }
@@ -237,7 +241,7 @@ namespace LorveRel.Data
         public override bool ExecuteStoredProc(string pcSPName, IdCollection poParams)
         {
             FireDBConnAction("ExecuteStoredProc", pcSPName);
-            DbCommand _cmd;
+            DbCommand _cmd = null;
             bool lReturn = false;
             if (_Connection != null)
             {
@@ -295,6 +299,10 @@ namespace LorveRel.Data
                     this._ErrorMsg = err.Message;
 
                     FireDBConnectionError("ExecuteStoredProc", pcSPName, err.Message);
+                }
+                finally
+                {
+                    if (_cmd != null) _cmd.Dispose();
                 }
             }
             return lReturn;

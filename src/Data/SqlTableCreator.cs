@@ -103,7 +103,7 @@ namespace LorveRel.Data
         /// </summary>
         public bool InsertData(DataTable poDataTable, bool IsDelete, string primaryKeys, int pageCount, evMainShowMsg poshowMsg)
         {
-            bool pbSucess = false;
+            bool pbSucess = poDataTable != null;
             string lcStrfd = "";
             string lcStrVal = "";
             string lcStrKey = "";
@@ -138,8 +138,13 @@ namespace LorveRel.Data
                     foreach (DataColumn dc in poDataTable.Columns)
                     {
                         lcStrfd += (lcStrfd == "" ? "" : ",") + dc.ColumnName;
+                        //空值插入NULL
+                        if (dr.IsNull(dc))
+                        {
+                            lcStrVal += (lcStrVal == "" ? "" : ",") + "NULL";
+                        }
                         //对数值型进行判读
-                        if (isNum(dc.DataType))
+                        else if (isNum(dc.DataType))
                         {
                             string val = UtilStr.StrFromObj(dr[dc]);
                             lcStrVal += (lcStrVal == "" ? "" : ",") + (val == "" ? "0" : val);
@@ -170,14 +175,14 @@ namespace LorveRel.Data
 
                     if (lnsqlcount == pageCount && pageCount > 0)//分批提交
                     {
-                        //如果计划先删除整表
-                        if (IsDelete && lcPrs.Count == 0)
+                        //如果计划先删除整表，只在第一批删除；任何一批失败都返回false
+                        if (IsDelete && lcPrs.Count == 0 && lncur == 0)
                         {
-                            pbSucess = DbConn.ExcuteSqlTran(" DELETE FROM  " + poDataTable.TableName + " ; \r\n " + strSql.ToString());
+                            pbSucess &= DbConn.ExcuteSqlTran(" DELETE FROM  " + poDataTable.TableName + " ; \r\n " + strSql.ToString());
                         }
                         else
                         {
-                            pbSucess = DbConn.ExcuteSqlTran(strSql.ToString());
+                            pbSucess &= DbConn.ExcuteSqlTran(strSql.ToString());
                         }
                         lncur += lnsqlcount;
                         lnsqlcount = 0;
@@ -193,13 +198,13 @@ namespace LorveRel.Data
                 }
                 if (strSql.Length > 0)//同步剩余的记录数
                 {
-                    if (IsDelete && lcPrs.Count == 0)
+                    if (IsDelete && lcPrs.Count == 0 && lncur == 0)
                     {
-                        pbSucess = DbConn.ExcuteSqlTran(" DELETE FROM  " + poDataTable.TableName + "; \r\n" + strSql.ToString());
+                        pbSucess &= DbConn.ExcuteSqlTran(" DELETE FROM  " + poDataTable.TableName + "; \r\n" + strSql.ToString());
                     }
                     else
                     {
-                        pbSucess = DbConn.ExcuteSqlTran(strSql.ToString());
+                        pbSucess &= DbConn.ExcuteSqlTran(strSql.ToString());
                     }
 
                 }
@@ -226,7 +231,7 @@ namespace LorveRel.Data
                     sql = "CREATE TABLE [" + tableName + "] (\n";
                     break;
                 case ActType.ALTER:
-                    sql = "ALTER TABLE [" + tableName + "] (\n";
+                    sql = "ALTER TABLE [" + tableName + "] ADD \n";
                     break;
                 case ActType.DROP:
                     sql = " IF  EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[" + tableName + "]') AND type in (N'U')) \r\n";
@@ -274,7 +279,8 @@ namespace LorveRel.Data
             {
                 sql += pk;
             }
-            sql = sql + ")";
+            //ALTER TABLE ... ADD 的列清单不加括号
+            sql = sql + (poActType == ActType.ALTER ? "" : ")");
             return sql;
         }
         /// <summary> 根据数据表结构构造创建表的语句
@@ -289,7 +295,7 @@ namespace LorveRel.Data
                     sql = "CREATE TABLE [" + tableName + "] (\n";
                     break;
                 case ActType.ALTER:
-                    sql = "ALTER TABLE [" + tableName + "] (\n";
+                    sql = "ALTER TABLE [" + tableName + "] ADD \n";
                     break;
                 case ActType.DROP:
                     sql = " IF  EXISTS (SELECT * FROM sys.objects WHERE object_id = OBJECT_ID(N'[" + tableName + "]') AND type in (N'U')) \r\n";
@@ -326,7 +332,8 @@ namespace LorveRel.Data
 
 
             }
-            sql = sql + ")";
+            //ALTER TABLE ... ADD 的列清单不加括号
+            sql = sql + (poActType == ActType.ALTER ? "" : ")");
             return sql;
         }
 
@@ -408,7 +415,7 @@ namespace LorveRel.Data
                 case "System.Int16":
                     return "SMALLINT";
                 case "System.String":
-                    return "NVARCHAR(" + ((columnSize == -1 || columnSize > 8000) ? "MAX" : columnSize.ToString()) + ")"; //当列长度大于8000时，全部使用max作为长度
+                    return "NVARCHAR(" + ((columnSize == -1 || columnSize > 4000) ? "MAX" : columnSize.ToString()) + ")"; //当列长度大于4000时，全部使用max作为长度
                 case "System.Byte":
                     return "TINYINT";
                 case "System.Guid":
