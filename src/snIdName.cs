@@ -71,8 +71,8 @@ namespace LorveRel
 
         public override int GetHashCode()
         {
-            // Id must not be null here.
-            return this.Id.GetHashCode();
+            // Hashed as Equals compares it, after UtilStr.UAndT, so equal items hash alike.
+            return UtilStr.UAndT(this.Id).GetHashCode();
         }
         public override string ToString()
         {

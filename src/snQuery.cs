@@ -355,7 +355,7 @@ namespace LorveRel //snForms
             // Clone copies the schema only, with no rows. A new table name keeps the copy distinct
             // from the source.
             _myDataTable = poSource.CurrentTable.Clone();
-            poSource.CurrentTable.Constraints.Clear();
+            _myDataTable.Constraints.Clear();
             _myDataTable.TableName = RandomUtil.GetNextDataTableName();
             QueryCriteria = poSource.QueryCriteria;
         }
@@ -372,8 +372,9 @@ namespace LorveRel //snForms
                     _myDataTable.Constraints.Clear();
                     _myDataTable.Columns.Clear();
                     _myDataTable.Dispose();
-                    _myDataTable = null;
                 }
+                // A table that is not in a DataSet is the caller's: it is only let go.
+                _myDataTable = null;
             }           
         }
 
@@ -393,9 +394,6 @@ namespace LorveRel //snForms
                 // for the rows matching pcCriteria.
                 Columns.Add("ABCDEFGHIJKLMNOPQRSTUVWXYZ", typeof(decimal), pcExpr);
                 value = CurrentTable.Compute(pcAggrFunction+"(ABCDEFGHIJKLMNOPQRSTUVWXYZ)", pcCriteria);
-                // If Compute throws, this removal is skipped and the temporary column stays in the
-                // table.
-                Columns.Remove("ABCDEFGHIJKLMNOPQRSTUVWXYZ");
                 
             }
             catch (Exception e)
@@ -403,6 +401,11 @@ namespace LorveRel //snForms
                 // On failure the exception object itself is returned, not null, so callers must
                 // check the type of the result.
                 value = e;
+            }
+            finally
+            {
+                // The temporary column goes even when Compute throws.
+                if (Columns.Contains("ABCDEFGHIJKLMNOPQRSTUVWXYZ")) Columns.Remove("ABCDEFGHIJKLMNOPQRSTUVWXYZ");
             }
             return value;
         }
@@ -758,7 +761,7 @@ namespace LorveRel //snForms
         public byte[] GetBytes(string pcFieldName)
         {
             byte[] value = null;
-            if (Columns.Contains(pcFieldName))
+            if (CurrentRow != null && Columns.Contains(pcFieldName))
             {
                 object loData = CurrentRow[pcFieldName];
                 if ((loData != null )&&(!(loData is DBNull)))
@@ -1730,6 +1733,7 @@ namespace LorveRel //snForms
                 _CurrentIndex = -1; 
                 GoTo(loDR);
                 ApplyCustomDefaults(loDR);
+                return true;
             }
             return false;
         }

@@ -105,7 +105,7 @@ namespace LorveRel
         }
         public override bool Equals(object obj)
         {
-            return (this.GetHashCode() == obj.GetHashCode());
+            return (obj != null && this.GetHashCode() == obj.GetHashCode());
         }
         public bool NameEqual(string pcName)
         {
@@ -204,7 +204,11 @@ namespace LorveRel
         #region 接口中的公共方法
         public object Clone()
         {
-            snXmlNode clone = new snXmlNode(this.Name, this.Value);
+            // The value is already decoded, so it is copied as it is, with the comment and declaration.
+            snXmlNode clone = new snXmlNode(this.Name, "");
+            clone.Value = this.Value;
+            clone._Comment = this._Comment;
+            clone._XmlDeclaration = this._XmlDeclaration;
             foreach (snXmlNode item in this.Nodes)
             {
                 clone.AddChild((snXmlNode)item.Clone());

@@ -130,6 +130,7 @@ namespace LorveRel.Tests
             Assert.False(loQuery.GetBool("Flag"));
             Assert.Null(loQuery.GetBytes("Blob"));
             Assert.Equal("", loQuery.GetImage("Pic"));
+            Assert.Null(Open(loTable.Clone()).GetBytes("Blob"));
         }
 
         [Fact]
@@ -163,7 +164,7 @@ namespace LorveRel.Tests
             Assert.False(loQuery.AddNew());
             Assert.Equal(4, loQuery.RecCount);
             loQuery.CanEdit = true;
-            loQuery.AddNew();
+            Assert.True(loQuery.AddNew());
             Assert.Equal(5, loQuery.RecCount);
             Assert.True(loQuery.IsNewRow);
 
@@ -233,6 +234,8 @@ namespace LorveRel.Tests
             Assert.Equal(19m, loQuery.Compute("Sum", "Qty*Price", ""));
             Assert.Equal(9m, loQuery.Compute("Sum", "Qty*Price", "Id < 3"));
             Assert.IsAssignableFrom<Exception>(loQuery.Compute("Sum", "Nothing*2", ""));
+            Assert.IsAssignableFrom<Exception>(loQuery.Compute("Sum", "Qty", "Id <"));
+            Assert.Equal(19m, loQuery.Compute("Sum", "Qty*Price", ""));
             Assert.Equal(13.5m, loQuery.SumAllByField("Price"));
             loQuery.Go(2);
             Assert.Equal("'Apple','bean','Cress','Apric'", loQuery.GetAllValueByField("Name"));
@@ -292,6 +295,11 @@ namespace LorveRel.Tests
             Assert.Equal(loQuery.AllFields, loClone.AllFields);
             Assert.Equal(0, loClone.RecCount);
             Assert.Equal("Qty > 0", loClone.QueryCriteria);
+            // The source keeps its primary key.
+            snQuery loKeyed = Open(Fruit());
+            loKeyed.AddPk("Id");
+            new snQuery().CloneFrom(loKeyed);
+            Assert.Equal("Cress", loKeyed.Locate(new object[] { 3 })["Name"]);
 
             snQuery loCreated = new snQuery();
             loCreated.CreateFrom(new List<DataColumn> { new DataColumn("A"), new DataColumn("B", typeof(int)) });

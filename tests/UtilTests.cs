@@ -241,6 +241,7 @@ namespace LorveRel.Tests
             Assert.Null(loItems[5]);
             Assert.Null(loItems["none"]);
             Assert.True(loItems.Contains(new snIdName(" 7 ", "other")));
+            Assert.Contains(new snIdName(" 7 ", "other"), new HashSet<snIdName> { loCash });
             loItems.Remove("RATE");
             Assert.False(loItems.Contains("rate"));
             loItems.Remove(loCash);
