@@ -146,7 +146,7 @@ namespace LorveRel.Data
                         //对数值型进行判读
                         else if (isNum(dc.DataType))
                         {
-                            string val = UtilStr.StrFromObj(dr[dc]);
+                            string val = Convert.ToString(dr[dc], System.Globalization.CultureInfo.InvariantCulture);
                             lcStrVal += (lcStrVal == "" ? "" : ",") + (val == "" ? "0" : val);
                         }
                         else
