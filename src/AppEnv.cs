@@ -10,7 +10,7 @@ namespace LorveRel
        
         
         /// <summary>
-        /// Set when the type is first used, so the default config file must be readable by then.
+        /// Set when the type is first used; without a default config file it is empty.
         /// </summary>
         private static string _LogFile = AppConfig.DefConfig.ReadString("LogFile");
         private static bool _IsMachineValidated = false;
