@@ -284,15 +284,8 @@ namespace LorveRel
 					}
 				}
 			}
-			if (str2 == "")
-			{
-				str2 = "0";
-			}
-			else if (str2 == "-")
-			{
-				str2 = "-0";
-			}
-			// Read with '.' as the decimal point whatever the culture; a lone sign or point is 0.
+			// Read with '.' as the decimal point whatever the culture; nothing, a lone sign or a
+			// lone point is 0.
 			decimal ldValue;
 			decimal.TryParse(str2, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out ldValue);
 			return ldValue;

@@ -527,13 +527,15 @@ namespace LorveRel.Data
                 {
                     foreach (DataRow loRow in poData.Rows)
                     {
-                        SqlCommand loCommand = (SqlCommand)CreateCommand(lcSql);
-                        foreach (DataColumn loColumn in poData.Columns)
+                        using (SqlCommand loCommand = (SqlCommand)CreateCommand(lcSql))
                         {
-                            loCommand.Parameters.AddWithValue("@p" + loColumn.Ordinal, loRow[loColumn]);
+                            foreach (DataColumn loColumn in poData.Columns)
+                            {
+                                loCommand.Parameters.AddWithValue("@p" + loColumn.Ordinal, loRow[loColumn]);
+                            }
+                            loCommand.CommandTimeout = CommandTimeout;
+                            loCommand.ExecuteNonQuery();
                         }
-                        loCommand.CommandTimeout = CommandTimeout;
-                        loCommand.ExecuteNonQuery();
                     }
                     lReturn = CommitTrans();
                 }

@@ -147,7 +147,7 @@ namespace LorveRel.Data
                         else if (isNum(dc.DataType))
                         {
                             string val = Convert.ToString(dr[dc], System.Globalization.CultureInfo.InvariantCulture);
-                            lcStrVal += (lcStrVal == "" ? "" : ",") + (val == "" ? "0" : val);
+                            lcStrVal += (lcStrVal == "" ? "" : ",") + val;
                         }
                         else
                         {
