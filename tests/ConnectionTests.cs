@@ -2,7 +2,6 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.Data;
-using System.Globalization;
 using System.IO;
 using System.Text;
 using LorveRel.Data;
@@ -363,17 +362,11 @@ namespace LorveRel.Tests
             Assert.StartsWith(" DELETE FROM  Goods", loRecorder.Statements[0]);
             Assert.DoesNotContain("DELETE", loRecorder.Statements[1]);
             // Numbers are SQL literals whatever the culture's decimal separator.
-            CultureInfo loCulture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            try
+            TestEnv.InCulture("de-DE", () =>
             {
                 new SqlTableCreator(loRecorder).InsertData(loGoods, false, "", 0);
                 Assert.Contains("VALUES( 1,'O''Neil',1.5 )", loRecorder.Statements[2]);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = loCulture;
-            }
+            });
 
             // A failed batch (Id 1 is taken) is reported even when a later batch succeeds.
             DataTable loItems = new DataTable("Item");

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using System.IO;
 using LorveRel.Security;
 using Xunit;
@@ -19,6 +21,23 @@ namespace LorveRel.Tests
             }
             Directory.CreateDirectory(Folder);
             FileFuns.AddSeachingFolder(Folder);
+        }
+
+        /// <summary>
+        /// Runs poAction under the named culture, then gives the thread its own culture back.
+        /// </summary>
+        internal static void InCulture(string pcCulture, Action poAction)
+        {
+            CultureInfo loCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(pcCulture);
+            try
+            {
+                poAction();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = loCulture;
+            }
         }
 
         internal static string PathOf(string pcName)

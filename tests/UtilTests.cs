@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
-using System.Globalization;
 using System.Text;
 using LorveRel.Data.Core;
 using LorveRel.Security;
@@ -89,18 +88,12 @@ namespace LorveRel.Tests
             Assert.Equal(8f, UtilStr.fontFromStr("Italic:Y").Size);
 
             // Under a culture with a decimal comma the text stays the same and reads back.
-            CultureInfo loCulture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            try
+            TestEnv.InCulture("de-DE", () =>
             {
                 Assert.Equal("1.5,2,30,40", UtilStr.rectToStr(loRect));
                 Assert.Equal(loRect, UtilStr.rectFromStr(UtilStr.rectToStr(loRect)));
                 Assert.Equal(10.5f, UtilStr.fontFromStr(UtilStr.fontToStr(loFont)).Size);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = loCulture;
-            }
+            });
         }
 
         [Fact]
