@@ -235,7 +235,7 @@ namespace LorveRel //snForms
         public string GetAllValueByField(string pcField)
         {
             string lcAll = "";
-            bool lo = IsToFireRecordMovedEvent;
+            bool llFireRecordMoved = IsToFireRecordMovedEvent;
              IsToFireRecordMovedEvent = false;
              int liCurrentRow = RecNo;
 
@@ -248,7 +248,7 @@ namespace LorveRel //snForms
             // Restoring through RecNo goes through Go, which still fires BeforeRecordMoved only
             // when the event flag allows it. The flag is still off at this point.
             RecNo = liCurrentRow;
-            IsToFireRecordMovedEvent = lo;
+            IsToFireRecordMovedEvent = llFireRecordMoved;
             return lcAll;
         }
 
@@ -501,8 +501,8 @@ namespace LorveRel //snForms
             {
                 // In current-row mode the statement is built from CurrentRow whatever its real
                 // state. The poState value only picks which statement is emitted.
-                ISqlInfo row = CreateTableInfo(CurrentRow);
-                if (row == null)
+                ISqlInfo loInfo = CreateTableInfo(CurrentRow);
+                if (loInfo == null)
                 {
                     // Statement building depends on CreateTableInfo, which returns null in this
                     // class. A subclass must override it, or every call here throws.
@@ -512,15 +512,15 @@ namespace LorveRel //snForms
                 {
                     // Each statement is followed by a space and a line break, so several
                     // statements can be concatenated into one batch.
-                    lcSql = lcSql + row.InsertSql() + " \r\n ";
+                    lcSql = lcSql + loInfo.InsertSql() + " \r\n ";
                 }
                 if (poState == DataRowState.Modified)
                 {
-                    lcSql = lcSql + row.UpdateSql() + " \r\n ";
+                    lcSql = lcSql + loInfo.UpdateSql() + " \r\n ";
                 }
                 if (poState == DataRowState.Deleted)
                 {
-                    lcSql = lcSql + row.DeleteSql() + " \r\n ";
+                    lcSql = lcSql + loInfo.DeleteSql() + " \r\n ";
                 }
             }
             else
@@ -530,22 +530,22 @@ namespace LorveRel //snForms
                 {
                     foreach (DataRow row in loChanges.Rows)
                     {
-                        ISqlInfo info2 = CreateTableInfo(row);
-                        if (info2 == null)
+                        ISqlInfo loInfo = CreateTableInfo(row);
+                        if (loInfo == null)
                         {
                             throw new Exception("没有数据库执行语句生成对象");
                         }
                         if (poState == DataRowState.Added)
                         {
-                            lcSql = lcSql + info2.InsertSql() + " \r\n ";
+                            lcSql = lcSql + loInfo.InsertSql() + " \r\n ";
                         }
                         if (poState == DataRowState.Modified)
                         {
-                            lcSql = lcSql + info2.UpdateSql() + " \r\n ";
+                            lcSql = lcSql + loInfo.UpdateSql() + " \r\n ";
                         }
                         if (poState == DataRowState.Deleted)
                         {
-                            lcSql = lcSql + info2.DeleteSql() + " \r\n ";
+                            lcSql = lcSql + loInfo.DeleteSql() + " \r\n ";
                         }
                         
                     }
@@ -571,7 +571,7 @@ namespace LorveRel //snForms
 
         public void DeleteAllRecord()
         {
-            bool lo = IsToFireRecordMovedEvent;
+            bool llFireRecordMoved = IsToFireRecordMovedEvent;
             IsToFireRecordMovedEvent = false;
 
             // This always removes the first row until the view is empty. Deleted rows drop out of
@@ -581,7 +581,7 @@ namespace LorveRel //snForms
                 MoveFirst();
                 DeleteCurrentRow();
             }
-            IsToFireRecordMovedEvent = lo;
+            IsToFireRecordMovedEvent = llFireRecordMoved;
             FireRecordMovedEvent();
           
         }
@@ -608,7 +608,7 @@ namespace LorveRel //snForms
             // After the removal, the same index now points at the following row in the view. It is
             // null when the removed row was the last one.
             loRow = CurrentRow;
-            bool lo = IsToFireRecordMovedEvent;
+            bool llFireRecordMoved = IsToFireRecordMovedEvent;
             IsToFireRecordMovedEvent = false;
             
             if (loRow != null)
@@ -634,7 +634,7 @@ namespace LorveRel //snForms
             }
             // Movement events are held off during the internal repositioning above, and then
             // raised exactly once for the final position.
-            IsToFireRecordMovedEvent = lo;
+            IsToFireRecordMovedEvent = llFireRecordMoved;
             FireRecordMovedEvent();
             return loRow;
         }
@@ -837,10 +837,9 @@ namespace LorveRel //snForms
         }
         public string GetString(string pcFieldName, DataRow poDr)
         {
-            string Temp = "";
             if (_myDataTable == null)
             {
-                return Temp;
+                return "";
             }
             if (_myDataTable.Columns.Contains(pcFieldName) && poDr != null)
             {
@@ -875,7 +874,7 @@ namespace LorveRel //snForms
             }
             else
             {
-                return Temp;
+                return "";
         }
         }
 
@@ -942,12 +941,12 @@ namespace LorveRel //snForms
 
         public void GoTo(DataRow podr,bool plFireEvent)
         {
-            bool lo = IsToFireRecordMovedEvent;
+            bool llFireRecordMoved = IsToFireRecordMovedEvent;
             IsToFireRecordMovedEvent = plFireEvent;
             
             GoTo(podr);
             
-            IsToFireRecordMovedEvent = lo;
+            IsToFireRecordMovedEvent = llFireRecordMoved;
 
         }
 
@@ -1029,12 +1028,12 @@ namespace LorveRel //snForms
         /// </summary>
         public DataRow Locate(object[] poKeys)
         {
-            DataRow lo = _myDataTable.Rows.Find(poKeys);
-            if (lo != null)
+            DataRow loRow = _myDataTable.Rows.Find(poKeys);
+            if (loRow != null)
             {
-                GoTo(lo);
+                GoTo(loRow);
             }
-            return lo;          
+            return loRow;          
         }
 
         public DataRow MoveFirst()
@@ -1237,9 +1236,7 @@ namespace LorveRel //snForms
         /// </summary>
         public void PageLast()
         {
-            int lastPage = 0;
-            lastPage = PageCount;
-            PageNo = lastPage;
+            PageNo = PageCount;
             ReOpenQueryInPage();
             if (PageMoved != null)
             {
@@ -1252,11 +1249,9 @@ namespace LorveRel //snForms
         /// </summary>
         public void PageNext()
         {
-            int lastPage = 0;
-            lastPage = QueryPage.PageCount;
             // This moves only while pages remain. PageCount is known only after a paged open has
             // filled it.
-            if (lastPage > PageNo)
+            if (QueryPage.PageCount > PageNo)
             {
                 PageNo = PageNo + 1;
                 ReOpenQueryInPage();
@@ -1300,14 +1295,14 @@ namespace LorveRel //snForms
         }
         public bool OpenQueryInPage(DBConn poDBConn)
         {
-            int RowCount = 0;
-            int PageCount = 0;
+            int liRowCount = 0;
+            int liPageCount = 0;
             // The row and page totals are stored only on success, so PageNext and PageLast keep
             // working from the last known counts.
-            if (OpenQueryInPage(_QueryPage.TableName, _QueryPage.PrimaryKey, _QueryPage.SelectFieldNames, _QueryPage.StrWhere, _QueryPage.OrderBy, _QueryPage.OrderType, _QueryPage.PageNo, _QueryPage.RecordsPerPage, out RowCount, out PageCount, poDBConn))
+            if (OpenQueryInPage(_QueryPage.TableName, _QueryPage.PrimaryKey, _QueryPage.SelectFieldNames, _QueryPage.StrWhere, _QueryPage.OrderBy, _QueryPage.OrderType, _QueryPage.PageNo, _QueryPage.RecordsPerPage, out liRowCount, out liPageCount, poDBConn))
             {
-                _QueryPage.RowCount = RowCount;
-                _QueryPage.PageCount = PageCount;
+                _QueryPage.RowCount = liRowCount;
+                _QueryPage.PageCount = liPageCount;
                 return true;
             }
             else
@@ -1428,7 +1423,7 @@ namespace LorveRel //snForms
         public string GetAllValueByFieldNew(string pcField)
         {
             string lcAll = "";
-            bool lo = IsToFireRecordMovedEvent;
+            bool llFireRecordMoved = IsToFireRecordMovedEvent;
             IsToFireRecordMovedEvent = false;
             int liCurrentRow = RecNo;
 
@@ -1439,7 +1434,7 @@ namespace LorveRel //snForms
                 MoveNext();
             }
             RecNo = liCurrentRow;
-            IsToFireRecordMovedEvent = lo;
+            IsToFireRecordMovedEvent = llFireRecordMoved;
             return lcAll;
         }
 
@@ -1458,23 +1453,23 @@ namespace LorveRel //snForms
             {
                 string lcOldValue = dr[pcColName].ToString().Trim();
                 
-                bool lo = IsToFireColumnChanged;
+                bool llFireColumnChanged = IsToFireColumnChanged;
                 IsToFireColumnChanged = plFireFieldChangedEvent;
                 SetField(pcColName, pcValue, dr);
                 // Writing a value can reorder a sorted or filtered view, so the cursor is moved
                 // back to the edited row without raising record-moved events.
                 if (CurrentRow != dr)
                 {
-                    bool lTemp = IsToFireRecordMovedEvent;
+                    bool llFireRecordMoved = IsToFireRecordMovedEvent;
                     IsToFireRecordMovedEvent = false;
                     GoTo(dr);
-                    IsToFireRecordMovedEvent = lTemp;
+                    IsToFireRecordMovedEvent = llFireRecordMoved;
                 }
 
                 // The changed event is raised only when plFireFieldChangedEvent is true, because
                 // the flag was swapped in above. The caller's setting is restored afterwards.
                 FireFieldValueChanged(pcColName);
-                IsToFireColumnChanged = lo;
+                IsToFireColumnChanged = llFireColumnChanged;
                 
             }
         }
@@ -1543,17 +1538,17 @@ namespace LorveRel //snForms
                     // the rebuilt table in the requested sort order.
                     DataView active = new DataView(loCopied, "", pcSort, DataViewRowState.CurrentRows);
 
-                    foreach (DataRowView v1 in active)
+                    foreach (DataRowView loRowView in active)
                     {
-                        _myDataTable.ImportRow(v1.Row);
+                        _myDataTable.ImportRow(loRowView.Row);
                     }
                     // Deleted rows are imported after the live ones. ImportRow keeps their Deleted
                     // state, so the pending deletes still reach GetChanges and the generated
                     // statements.
                     DataView deleted = new DataView(loCopied, "", pcSort, DataViewRowState.Deleted);
-                    foreach (DataRowView v2 in deleted)
+                    foreach (DataRowView loRowView in deleted)
                     {
-                        _myDataTable.ImportRow(v2.Row);
+                        _myDataTable.ImportRow(loRowView.Row);
                     }
                     // This index was taken after the view sort was applied, and it matches the
                     // rebuilt table because that table was filled in the same order. It stays -1
@@ -1574,7 +1569,7 @@ namespace LorveRel //snForms
         public decimal SumAllByField(string pcField)
         {
             decimal ld = 0;
-            bool lo = IsToFireRecordMovedEvent;
+            bool llFireRecordMoved = IsToFireRecordMovedEvent;
             IsToFireRecordMovedEvent = false;
             int liCurrentRow = RecNo;
 
@@ -1585,7 +1580,7 @@ namespace LorveRel //snForms
                 MoveNext();
             }
             RecNo = liCurrentRow;
-            IsToFireRecordMovedEvent = lo;
+            IsToFireRecordMovedEvent = llFireRecordMoved;
 
             return ld;
         }
@@ -1628,14 +1623,14 @@ namespace LorveRel //snForms
                 _CurrentIndex = 0;
                 while (_CurrentIndex < RecCount)
                 {
-                    string lc = "";
+                    string lcLine = "";
                     lcText += " \r\n";
                     for (int i = 0; i < loArray.Length; i++)
                     {
-                        lc = lc + (lc == "" ? "" : ",") + GetString(loArray.GetValue(i).ToString()).ToString();
+                        lcLine = lcLine + (lcLine == "" ? "" : ",") + GetString(loArray.GetValue(i).ToString());
                     }
                     _CurrentIndex++;
-                    lcText +=  lc ;
+                    lcText +=  lcLine ;
                     
                 }
                 //2012-7-9
@@ -1664,8 +1659,7 @@ namespace LorveRel //snForms
                 _CurrentIndex = 0;
                 while (_CurrentIndex < RecCount)
                 {
-                    string lcRow = "Record";
-                    w.WriteStartElement(lcRow);
+                    w.WriteStartElement("Record");
                     for (int i = 0; i < loArray.Length; i++)
                     {
                         string fieldName = loArray.GetValue(i).ToString();
@@ -1724,8 +1718,7 @@ namespace LorveRel //snForms
         {
             if(CanEdit)
             {
-                DataRow loDR = null;
-                loDR = CurrentTable.NewRow();
+                DataRow loDR = CurrentTable.NewRow();
                 Rows.Add(loDR);
                 // Here the row is added first, and the defaults are applied after the cursor has
                 // moved to it.
