@@ -42,8 +42,7 @@ namespace LorveRel
 
             // The upper bound of Next is exclusive, so the result is 10000000 to 99999998 and
             // always has exactly eight digits.
-            int iRandom = _random.Next(10000000, 99999999);
-            return iRandom;
+            return _random.Next(10000000, 99999999);
         }
 
         /// <summary>       
@@ -60,8 +59,7 @@ namespace LorveRel
             int iRandom = _random.Next(10000000, 99999999);
 
             // For example "R12345678", which is nine characters.
-            var tt = "R" + iRandom.ToString();
-            return tt;
+            return "R" + iRandom.ToString();
         }
         /// <summary>       
         /// 生成+ 开头、GS结尾的随机数       
@@ -77,8 +75,7 @@ namespace LorveRel
             int iRandom = _random.Next(10000000, 99999999);
 
             // For example "+12345678 GS", with a space before GS.
-            var tt = "+" + iRandom.ToString() + " GS";
-            return tt;
+            return "+" + iRandom.ToString() + " GS";
         }
 
         /// <summary>       
@@ -92,7 +89,7 @@ namespace LorveRel
             // Each comma-separated piece is one token and may be longer than one character. For
             // example "a,b,c" gives three tokens.
             string[] arr = allChar.Split(',');
-            string Random = "";
+            string randomCode = "";
             int temp = -1;
             Random rand = new Random();
 
@@ -114,10 +111,10 @@ namespace LorveRel
                 }
 
                 temp = t;
-                Random += arr[t];
+                randomCode += arr[t];
             }
 
-            return Random;
+            return randomCode;
         }
 
         /// <summary>       
@@ -140,8 +137,7 @@ namespace LorveRel
         public static string GetGUID()
         {
             // Format "N" gives 32 hex digits with no hyphens.
-            string id1 = Guid.NewGuid().ToString("N");
-            return id1;
+            return Guid.NewGuid().ToString("N");
         }
 
 
@@ -196,7 +192,7 @@ namespace LorveRel
             // The Base64 text is lowercased and has '/', '+' and '=' removed, so its length varies
             // with the byte count.
             string str = Convert.ToBase64String(realByte);
-            str = str?.ToLower() ?? "";
+            str = str.ToLower();
             str = str.Replace("/", "");
             str = str.Replace("+", "");
             str = str.Replace("=", "");
@@ -219,17 +215,15 @@ namespace LorveRel
             // The product of (byte + 1) over all 16 bytes wraps around silently in an unchecked
             // context.
             foreach (byte b in Guid.NewGuid().ToByteArray())
-                i *= ((int)b + 1);
+                i *= (b + 1);
             // The result is lowercase hex of a long, not padded. A negative value prints all 16
             // digits.
             return string.Format("{0:x}", i - DateTime.Now.Ticks);
         }
         public static long GuidToLongID()
         {
-            long resultid = 0;
             // This is the first eight bytes of a new GUID and can be negative.
-            resultid = BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0);
-            return resultid;
+            return BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0);
         }
 
         /// <summary>  

@@ -45,13 +45,12 @@ namespace LorveRel
         public static void ReverseArray(Array array)
         {
             object theObject;
-            Array theArray = array;
-            int upperbound = theArray.Length;
+            int upperbound = array.Length;
             for (int i = 0; i < upperbound / 2; i++)
             {
-                theObject = theArray.GetValue(upperbound - 1 - i);
-                theArray.SetValue(theArray.GetValue(i), upperbound - 1 - i);
-                theArray.SetValue(theObject, i);
+                theObject = array.GetValue(upperbound - 1 - i);
+                array.SetValue(array.GetValue(i), upperbound - 1 - i);
+                array.SetValue(theObject, i);
             }
         }
 
@@ -253,7 +252,7 @@ namespace LorveRel
         /// </summary>
         public static decimal ValD(string str)
 		{
-			string str2 = "";
+			string lcNumber = "";
 		    for (int i = 0; i < str.Length; i++)
 			{
                  char c = str[i];
@@ -266,28 +265,28 @@ namespace LorveRel
 		        }
 				if (c >= '0' && c <= '9')
 				{
-					str2 += c;
+					lcNumber += c;
 				}
 				else
 				{
 					if (c == '+' || c == '-')
 					{
-						if (str2 == "")
+						if (lcNumber == "")
 						{
-							str2 += c;
+							lcNumber += c;
 							continue;
 						}
 					}
-					if (c == '.' && str2.IndexOf(c) < 0)
+					if (c == '.' && lcNumber.IndexOf(c) < 0)
 					{
-						str2 += c;
+						lcNumber += c;
 					}
 				}
 			}
 			// Read with '.' as the decimal point whatever the culture; nothing, a lone sign or a
 			// lone point is 0.
 			decimal ldValue;
-			decimal.TryParse(str2, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out ldValue);
+			decimal.TryParse(lcNumber, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out ldValue);
 			return ldValue;
 		}
 		/// <summary>
