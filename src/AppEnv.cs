@@ -57,10 +57,7 @@ namespace LorveRel
                             if (cfg.DBAssembly != "")
                             {
                                 object oi = AssemblyHelper.CreateInstance(cfg.DBAssembly);
-                                if (oi != null && (oi is DBConn))
-                                {
-                                    result = oi as DBConn;
-                                }
+                                result = oi as DBConn;
                             }
                             break;
                            

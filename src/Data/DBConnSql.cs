@@ -80,8 +80,8 @@ namespace LorveRel.Data
             string pcStrWhere, string pcOrderBy, int piOrderType, int piPageIndex, int piPageSize,
             out int piRowCount, out int piPageCount)
         {
-            // Names are given without "@" because ExecuteStoredProc adds the prefix. The order of
-            // the Add calls matters: RowCount and PageCount are read back by position 8 and 9.
+            // Names are given without "@" because ExecuteStoredProc adds the prefix, and RowCount
+            // and PageCount are read back by these names.
             IdCollection lPars = new IdCollection();
             SqlSPPar lSPPar = new SqlSPPar("TableName", SqlDbType.VarChar);
             lSPPar.ParaLength = 500;
@@ -141,8 +141,8 @@ namespace LorveRel.Data
             if (!ExecuteStoredProc("p_Pagination", lPars, lDsReturn)) lDsReturn = null;
 
             // These are read even when the call failed, and then yield the initial "0" values.
-            piRowCount = Utils.ValI(((SqlSPPar)lPars[8]).ParameterValue);
-            piPageCount = Utils.ValI(((SqlSPPar)lPars[9]).ParameterValue);
+            piRowCount = Utils.ValI(((SqlSPPar)lPars["RowCount"]).ParameterValue);
+            piPageCount = Utils.ValI(((SqlSPPar)lPars["PageCount"]).ParameterValue);
 
             return lDsReturn;
         }
@@ -193,7 +193,7 @@ namespace LorveRel.Data
                         _cmd.Parameters.Add(lSPPar);
                     }
 
-                    ((SqlDataAdapter)_Adapter).SelectCommand = ((SqlCommand)_cmd);
+                    _Adapter.SelectCommand = _cmd;
 
                     // Fill reads and closes every result set. Output parameter values are only
                     // available once that reader is closed, so the copy-back must come after this

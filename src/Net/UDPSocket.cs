@@ -43,7 +43,6 @@ namespace LorveRel.Net
             byte[] data = Encoding.ASCII.GetBytes(text);
             _socket.BeginSend(data, 0, data.Length, SocketFlags.None, (ar) =>
             {
-                State so = (State)ar.AsyncState;
                 int bytes = _socket.EndSend(ar);
                 string rs = string.Format("SEND: {0}, {1}", bytes, text);
                 if (SocketEvent != null&&ar.IsCompleted)
