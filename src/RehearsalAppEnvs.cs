@@ -123,16 +123,16 @@ namespace LorveRel
         {
             // A null from GetRehearsalStages (no stages, or a failed load) gives an empty table.
             // The order compares strings, so "10" sorts before "2".
-            var aggregateStages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
+            var stages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
             DataTable dt = new DataTable();
             dt.Columns.Add("IndexNo");
             dt.Columns.Add("Title");
-            foreach (var stage in aggregateStages)
+            foreach (var stage in stages)
             {
                 // Rows.Add() with no arguments appends a blank row, which is filled in below.
-                var NewRow = dt.Rows.Add();
-                NewRow["IndexNo"] = stage.IndexNo;
-                NewRow["Title"] = stage.Title;
+                var newRow = dt.Rows.Add();
+                newRow["IndexNo"] = stage.IndexNo;
+                newRow["Title"] = stage.Title;
             }
 
             return dt;
@@ -140,9 +140,9 @@ namespace LorveRel
 
         public static List<RehearsalNode> GetRehearsalStageNodeObjs(string pcPath)
         {
-            var aggregateStages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
+            var stages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
             List<RehearsalNode> nodes = new List<RehearsalNode>();
-            foreach (var stage in aggregateStages)
+            foreach (var stage in stages)
             {
                 // Nodes keep their document order within each stage.
                 nodes.AddRange(stage.RehearsalNodes);
@@ -153,9 +153,9 @@ namespace LorveRel
 
         public static DataTable GetRehearsalStageNodeDt(string pcPath)
         {
-            var aggregateStages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
+            var stages = (GetRehearsalStages(pcPath) ?? new List<RehearsalStage>()).OrderBy(i => i.IndexNo).ToList();
             List<RehearsalNode> nodes = new List<RehearsalNode>();
-            foreach (var stage in aggregateStages)
+            foreach (var stage in stages)
             {
                 nodes.AddRange(stage.RehearsalNodes);
             }
@@ -170,14 +170,14 @@ namespace LorveRel
             dt.Columns.Add("FileType");
             foreach (var node in nodes)
             {
-                var NewRow = dt.Rows.Add();
-                NewRow["IndexNo"] = node.IndexNo;
-                NewRow["Title"] = node.Title;
-                NewRow["SecondTitle"] = node.SecondTitle;
-                NewRow["Url"] = node.Url;
-                NewRow["StageIndexNo"] = node.StageIndexNo;
-                NewRow["StageName"] = node.StageName;
-                NewRow["FileType"] = node.FileType;
+                var newRow = dt.Rows.Add();
+                newRow["IndexNo"] = node.IndexNo;
+                newRow["Title"] = node.Title;
+                newRow["SecondTitle"] = node.SecondTitle;
+                newRow["Url"] = node.Url;
+                newRow["StageIndexNo"] = node.StageIndexNo;
+                newRow["StageName"] = node.StageName;
+                newRow["FileType"] = node.FileType;
             }
 
             return dt;
@@ -186,18 +186,18 @@ namespace LorveRel
         public static RehearsalNode GetRehearsalStageNodeObj(string pcStageNodeIndexNo, string pcPath)
         {
             RehearsalNode node = null;
-            var aggregateStages = GetRehearsalStages(pcPath);
-            if (aggregateStages != null && aggregateStages.Count > 0)
+            var stages = GetRehearsalStages(pcPath);
+            if (stages != null && stages.Count > 0)
             {
-                foreach (var rehearsalStage in aggregateStages)
+                foreach (var rehearsalStage in stages)
                 {
-                    foreach (var aggregateNode in rehearsalStage.RehearsalNodes)
+                    foreach (var rehearsalNode in rehearsalStage.RehearsalNodes)
                     {
                         // There is no break, so if an IndexNo repeats across stages the last match
                         // wins. The result is null when nothing matches.
-                        if (aggregateNode.IndexNo == pcStageNodeIndexNo)
+                        if (rehearsalNode.IndexNo == pcStageNodeIndexNo)
                         {
-                            node = aggregateNode;
+                            node = rehearsalNode;
                         }
                     }
                 }
@@ -246,12 +246,12 @@ namespace LorveRel
                 // IndexNo is not checked for an existing value, so duplicates can be added.
                 // Lookups by IndexNo then return only the first.
                 XmlNode root = xDoc.DocumentElement?.SelectSingleNode("/RehearsalData");
-                XmlElement line1 = xDoc.CreateElement("RehearsalStage");
-                line1.SetAttribute("IndexNo", poStage.IndexNo);
-                line1.SetAttribute("Title", poStage.Title);
+                XmlElement stageLine = xDoc.CreateElement("RehearsalStage");
+                stageLine.SetAttribute("IndexNo", poStage.IndexNo);
+                stageLine.SetAttribute("Title", poStage.Title);
                 // If there is no RehearsalData root, nothing is appended, yet the file is still
                 // saved and true is returned.
-                root?.AppendChild(line1);
+                root?.AppendChild(stageLine);
                 xDoc.Save(pcPath);
                 return true;
             }

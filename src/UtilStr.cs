@@ -270,7 +270,7 @@ namespace LorveRel
 
         public static System.Drawing.Printing.PrinterSettings PrinterSettingFromStr(string pcString)
         {
-            System.Drawing.Printing.PrinterSettings te = new System.Drawing.Printing.PrinterSettings();
+            System.Drawing.Printing.PrinterSettings loSetting = new System.Drawing.Printing.PrinterSettings();
             string lcKey;
             string lcValue;
 
@@ -286,24 +286,24 @@ namespace LorveRel
                     switch (lcKey)
                     {
                         case "PrinterName":
-                            te.PrinterName = lcValue;
+                            loSetting.PrinterName = lcValue;
                             break;
                         case "FromPage":
-                            te.FromPage = Utils.ValI(lcValue);
+                            loSetting.FromPage = Utils.ValI(lcValue);
                             break;
                         case "ToPage":
-                            te.ToPage = Utils.ValI(lcValue);
+                            loSetting.ToPage = Utils.ValI(lcValue);
                             break;
                         case "Copies":
                             // ValI's result is cast to short. Values beyond short's range wrap
                             // rather than fail.
-                            te.Copies = (short)Utils.ValI(lcValue);
+                            loSetting.Copies = (short)Utils.ValI(lcValue);
                             break;
                     }
 
                 }
             }
-            return te;
+            return loSetting;
 
         }
 
